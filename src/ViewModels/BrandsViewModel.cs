@@ -202,7 +202,7 @@ namespace RentaVik.ViewModels
                 ObservableGroupCollection<string, Brand> firstItem = data.FirstOrDefault(group => group.Key.Equals(letter, StringComparison.OrdinalIgnoreCase));
                 if (firstItem != null)
                 {
-                    MessagingCenter.Send<BrandsViewModel, ObservableGroupCollection<string, Brand>>(this, "ScrollTo", firstItem);
+                    CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Send(firstItem, "ScrollTo");
                 }
             }
             catch (Exception)

@@ -11,7 +11,6 @@ using SkiaSharp;
 using ZXing.Net.Maui;
 using Microsoft.Maui.Graphics.Platform;
 using System.Threading.Tasks;
-using ZXing.Net.Maui.Readers;
 
 namespace RentaVik.ViewModels
 {

@@ -1,6 +1,4 @@
 using RentaVik.ViewModels;
-using RentaVik.Resources.Langs;
-using RentaVik.Utility;
 
 namespace RentaVik.Views;
 

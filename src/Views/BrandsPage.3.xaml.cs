@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using RentaVik.Adapters;
 using RentaVik.Models;
 using RentaVik.Services;
 using RentaVik.ViewModels;

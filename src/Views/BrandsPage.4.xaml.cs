@@ -2,20 +2,19 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.Graphics;
 using RentaVik;
-using RentaVik.CommonClasses;
 
 namespace RentaVik.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BrandsPage : ContentPage
     {
-        public BrandsPage()
+        /// <summary>
+        /// The letter header of each group of the brand list.
+        /// </summary>
+        private void BuildGroupHeaderTemplate()
         {
-            InitializeComponent();
+            LvwContacts.HasUnevenRows = true;
 
-            BrandsListView.HasUnevenRows = true;
-
-            BrandsListView.ItemTemplate = new DataTemplate(() =>
+            LvwContacts.GroupHeaderTemplate = new DataTemplate(() =>
             {
                 var cell = new ViewCell();
                 var stacklayout = new StackLayout { VerticalOptions = LayoutOptions.FillAndExpand, BackgroundColor = Colors.White, HeightRequest = 55 };

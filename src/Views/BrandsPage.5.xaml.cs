@@ -5,12 +5,13 @@ using System;
 
 namespace RentaVik.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BrandsPage : ContentPage
     {
-        public BrandsPage()
+        /// <summary>
+        /// The letter index's row: the letter, coloured and sized by its Item, and its tap.
+        /// </summary>
+        private void BuildIndexTemplate()
         {
-            InitializeComponent();
 
 					// The factory runs once per cell, so each cell gets its own label and
 					// recognizer, and its bindings resolve against that row's item.

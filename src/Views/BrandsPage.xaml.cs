@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 
-using RentaVik.Controls;
 using RentaVik.ViewModels;
 using RentaVik.Models;
 using Microsoft.Maui.Controls;
@@ -43,6 +42,7 @@ namespace RentaVik.Views
         public BrandsPage()
         {
             InitializeComponent();
+            BuildTemplates();
 
             BindingContext = new BrandsViewModel();
         }
@@ -50,11 +50,19 @@ namespace RentaVik.Views
         public BrandsPage(string typeID, string productName)
         {
             InitializeComponent();
+            BuildTemplates();
 
             // typeID must not be null, because ToString is called on it.
             termId = typeID.ToString();
 
             BindingContext = new BrandsViewModel(termId, productName);
+        }
+
+        private void BuildTemplates()
+        {
+            BuildGroupHeaderTemplate();
+            BuildIndexTemplate();
+            LvwContacts.ItemTemplate = new DataTemplate(new BrandCellTemplate().LoadDataTemplate);
         }
 
         public async void onSearchChanged(object sender, SearchBar e)

@@ -1,6 +1,4 @@
 using System;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using RentaVik.ViewModels;
 
 namespace RentaVik.Views

@@ -1,10 +1,8 @@
-using RentaVik.Helper;
 using RentaVik.Logs;
 using RentaVik.Models;
 using RentaVik.Services;
 using RentaVik.ViewModels;
 using Microsoft.Maui.Graphics;
-using Model;
 using MvvmHelpers;
 using MvvmHelpers.Commands;
 using System;

@@ -1,0 +1,11 @@
+using RentaVik.Views;
+
+namespace RentaVik;
+
+public class App : Application
+{
+    public App()
+    {
+        MainPage = new NavigationPage(new MainViewPage());
+    }
+}

@@ -1,0 +1,10 @@
+namespace RentaVik.ViewModels
+{
+    internal class DealsViewModel : BaseViewModel
+    {
+        public DealsViewModel()
+        {
+            Title = "Deals";
+        }
+    }
+}

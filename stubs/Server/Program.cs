@@ -1,0 +1,3 @@
+// Stand-in server: see StubServer.cs.
+var server = RentaVik.Stubs.Server.StubServer.Build(args);
+await server.App.RunAsync();
