@@ -178,6 +178,7 @@ namespace RentaVik.ViewModels
         }
         public string SearchText { get; set; }
         public ICommand HomeTapped => new Command(GoToHome);
+        public override ICommand homeTapped => HomeTapped;
         public ICommand keyTapped => new Command(SHKey);
         public ICommand shopingGuideTapped => new Command(ShopingGuideTapped);
         public ICommand TapGestureRecognizer { get; set; }
