@@ -15,7 +15,7 @@ public class ConnectAboutTests
         return await TestHost.WaitForTop<ConnectPage>();
     }
 
-    private static async Task<Label> SignUp(ConnectPage page, string first, string last, string email)
+    private static async Task SignUp(ConnectPage page, string first, string last, string email)
     {
         page.FindByName<Entry>("FirstName").Text = first;
         page.FindByName<Entry>("LastName").Text = last;
@@ -24,7 +24,7 @@ public class ConnectAboutTests
         viewModel.message = null;
         TestHost.All<Button>(page).Single(b => b.Text == "SUBMIT").SendClicked();
         await TestHost.WaitFor(() => viewModel.message != null, "the sign-up's message");
-        return TestHost.All<Label>(page).Single(l => l.IsVisible && l.Text == viewModel.message);
+        Assert.Single(TestHost.All<Label>(page), l => l.IsVisible && l.Text == viewModel.message);
     }
 
     private static async Task<MailChimp.Net.Models.Member> Member(string email) =>

@@ -34,11 +34,10 @@ public class ScanTests
         return bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray();
     }
 
-    private static async Task TypeAndSearch(ScanPage page, string code)
+    private static void TypeAndSearch(ScanPage page, string code)
     {
         TestHost.All<CustomEntry>(page).Single().Text = code;
         TestHost.Tap(TestHost.Icon(page, "search_gray.png"));
-        await Task.Yield();
     }
 
     [Fact]
@@ -60,7 +59,7 @@ public class ScanTests
     public async Task Typed_code_with_one_match_opens_its_brand()
     {
         var page = await OpenFromBottomBar();
-        await TypeAndSearch(page, "724742");
+        TypeAndSearch(page, "724742");
 
         var details = await TestHost.WaitForTop<BrandsDetailsView>();
         Assert.Equal("Alba Botanica", details.Title);
@@ -70,7 +69,7 @@ public class ScanTests
     public async Task Code_with_several_matches_lists_them_and_back_opens_a_fresh_scan_page()
     {
         var page = await OpenFromBottomBar();
-        await TypeAndSearch(page, "555333000000");
+        TypeAndSearch(page, "555333000000");
 
         var matches = await TestHost.WaitForTop<ScanBrandsListView>();
         var list = matches.FindByName<ListView>("LvwContacts");
