@@ -32,12 +32,14 @@ public sealed class BrandsService
             watch.Reset();
 
             watch.Start();
+            List<Brand> downloaded = null;
             await Task.Run(() =>
             {
-                brands = JsonConvert.DeserializeObject<List<Brand>>(categoryString);
+                downloaded = JsonConvert.DeserializeObject<List<Brand>>(categoryString);
             });
-            // Duplicates are removed with Brand's default equality comparer.
-            brands = brands.Distinct().ToList();
+            // Duplicates are removed with Brand's default equality comparer. An empty body parses
+            // to null and throws here, so the shared list keeps the brands it had.
+            brands = downloaded.Distinct().ToList();
             watch.Reset();
             watch.Start();
 
@@ -109,7 +111,7 @@ public sealed class BrandsService
                 foreach (var br in brands)
                 {
                     number_of_brands_processed++;
-                    tmp_upc_prefix = br.upc_prefix;
+                    tmp_upc_prefix = br.upc_prefix ?? "";
                     var prefix_array = tmp_upc_prefix.Split(charSeparators);
                     string tmp_entry;
 
@@ -224,7 +226,7 @@ public sealed class BrandsService
             // A brand is kept only when one of its comma-separated category ids equals tId after
             // trimming.
             foreach (var brand in brands)
-                if (!string.IsNullOrEmpty(brand.category_ids.Trim()))
+                if (!string.IsNullOrEmpty(brand.category_ids?.Trim()))
                 {
                     var ids = brand.category_ids.Split(',');
                     if (ids.Any(i => i.Trim() == tId))
@@ -289,7 +291,7 @@ public sealed class BrandsService
             if (!string.IsNullOrEmpty(termId))
             {
                 foreach (var brand in brands)
-                    if (!string.IsNullOrEmpty(brand.category_ids.Trim()))
+                    if (!string.IsNullOrEmpty(brand.category_ids?.Trim()))
                     {
                         var ids = brand.category_ids.Split(',');
                         if (ids.Any(i => i.Trim() == termId))

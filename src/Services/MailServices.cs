@@ -21,9 +21,9 @@ internal class MailService
 
     public static async Task<bool> AddSubscriberToCampaignList(string emailAddress, string fname, string lname)
     {
-        var listsAwaitable = Manager.Lists.GetAllAsync().ConfigureAwait(false);
+        var lists = await Manager.Lists.GetAllAsync().ConfigureAwait(false);
 
-        var list = listsAwaitable.GetAwaiter().GetResult()
+        var list = lists
             .FirstOrDefault(l => l.Id.Equals(listID, StringComparison.CurrentCultureIgnoreCase));
         if (list != null)
         {
@@ -46,7 +46,7 @@ internal class MailService
             Console.WriteLine("Subscribed");
         }
 
-        return true;
+        return list != null;
     }
 
     public static async Task<bool> MailSubmit(string emailId, string fName, string lName)

@@ -126,7 +126,7 @@ namespace RentaVik.Views
                                 // category_ids is a comma-separated list. Each id is trimmed and
                                 // must equal itemId exactly, so "12, 7" matches "7". Brands with
                                 // blank ids are dropped whenever a category is set.
-                                if (!string.IsNullOrEmpty(brand.category_ids.Trim()))
+                                if (!string.IsNullOrEmpty(brand.category_ids?.Trim()))
                                 {
                                     var ids = brand.category_ids.Split(',');
                                     if (ids.Any(i => i.Trim() == itemId))
@@ -228,7 +228,7 @@ namespace RentaVik.Views
 
                         foreach (var brand in brands)
                         {
-                            if (!string.IsNullOrEmpty(brand.category_ids.Trim()))
+                            if (!string.IsNullOrEmpty(brand.category_ids?.Trim()))
                             {
                                 var ids = brand.category_ids.Split(',');
                                 if (ids.Any(i => i.Trim() == itemId))

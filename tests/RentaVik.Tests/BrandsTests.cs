@@ -149,4 +149,28 @@ public class BrandsTests
         Assert.Equal(new[] { "Attitude", "Better Life", "Ecover", "Method", "Seventh Generation" },
             term.SelectMany(g => g).Select(b => b.title));
     }
+
+    [Fact]
+    public async Task An_empty_brands_download_keeps_the_loaded_brands_and_the_next_call_downloads_again()
+    {
+        _ = TestHost.App;
+        await BrandsService.GetBrands();
+        var fileUrl = typeof(APIConnection).GetField("FileURL", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!;
+        var url = (string)fileUrl.GetValue(null);
+        fileUrl.SetValue(null, url + ".missing");
+        BrandsService.brandsLoaded = false;
+        try
+        {
+            Assert.Equal(14, (await BrandsService.GetBrands()).Count);
+            Assert.False(BrandsService.brandsLoaded);
+            Assert.Equal("Acure", BrandsService.GetBrandById("101").title);
+        }
+        finally
+        {
+            fileUrl.SetValue(null, url);
+        }
+
+        Assert.Equal(14, (await BrandsService.GetBrands()).Count);
+        Assert.True(BrandsService.brandsLoaded);
+    }
 }
