@@ -168,11 +168,11 @@ namespace RentaVik.ViewModels
             }
             set
             {
-                // Reloads using SearchText, not the incoming value, and _SearchText is never
-                // assigned here.
+                // Every distinct value is kept and reloads brands within the current term.
                 if (this._SearchText != value)
                 {
-                    LoadBrands(this.SelectedTermID, SearchText);
+                    this._SearchText = value;
+                    LoadBrands(this.SelectedTermID, value);
                 }
             }
         }
@@ -283,11 +283,10 @@ namespace RentaVik.ViewModels
 
             if (termId != null)
             {
-                // "#ED1555" has no alpha byte, so parsing it gives 0x00ED1555 and the resulting
-                // color has alpha 0.
+                // "#ED1555" has no alpha byte, so the parsed color is made opaque.
                 string hexColor = "#ED1555";
                 int argb = int.Parse(hexColor.Replace("#", ""), System.Globalization.NumberStyles.HexNumber);
-                this.ProductColor = System.Drawing.Color.FromArgb(argb);
+                this.ProductColor = System.Drawing.Color.FromArgb(255, System.Drawing.Color.FromArgb(argb));
                 Title = productName;
                 SelectedTermID= termId.ToString();
                 await LoadBrands(termId.ToString());

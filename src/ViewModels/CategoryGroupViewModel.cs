@@ -116,10 +116,11 @@ namespace RentaVik.ViewModels
                 if (items.Any())
                 {
                     Products = items.ToList();
+                    IsEmpty = false;
                 }
                 else
                 {
-                    // IsEmpty is set only when no group has any categories.
+                    // IsEmpty is set only while no group has any categories.
                     IsEmpty = true;
                 }
 
@@ -152,8 +153,7 @@ namespace RentaVik.ViewModels
                 }
                 else
                 {
-                    // .Result blocks the calling thread until the categories arrive.
-                    var categories =  CategoryService.GetCategories().Result;
+                    var categories = await CategoryService.GetCategories();
                     var brandList = categories.OrderBy(p => p.DisplaySequence).GroupBy(p => p.vocabulary_id?.Replace("_", " "))
 .Select(p => new ObservableGroupCollection<string, Category>(p)).ToList();
                     foreach (ObservableGroupCollection<string, Category> brand in brandList)

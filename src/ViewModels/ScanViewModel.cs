@@ -165,9 +165,13 @@ namespace RentaVik.ViewModels
                                "Sorry, we are not able to find a brand that matches the UPC code - " + upcCode + " - at this time. \n\nPlease try looking for the brand by its name in the Brands list.", "Ok");
                         }
 
-                        // Pushes a new ScanPage without animation and turns detection back on so
-                        // the user can scan again.
-                        await Application.Current.MainPage.Navigation.PushAsync(new ScanPage(), false);
+                        // A new ScanPage, pushed without animation, takes the place of the scanning
+                        // one, and its view model starts with detection on, so the user can scan
+                        // again.
+                        var navigation = Application.Current.MainPage.Navigation;
+                        var scanningPage = navigation.NavigationStack.LastOrDefault();
+                        await navigation.PushAsync(new ScanPage(), false);
+                        if (scanningPage is ScanPage) navigation.RemovePage(scanningPage);
                         IsVisible = true;
                         IsDetecting = true;
                     }

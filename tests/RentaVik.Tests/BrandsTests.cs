@@ -65,6 +65,11 @@ public class BrandsTests
 
         searchBar.Text = "";
         await TestHost.WaitFor(() => Groups(page).Count == 9, "all groups again");
+
+        var viewModel = (BrandsViewModel)page.BindingContext;
+        viewModel.onSearchChanged = "CO";
+        Assert.Equal("CO", viewModel.onSearchChanged);
+        await TestHost.WaitFor(() => viewModel.GroupedData.Count == 3, "the search through the view model");
     }
 
     [Fact]

@@ -42,6 +42,7 @@ public class ProductTypesTests
         page.FindByName<ListView>("LvwProducts").SelectedItem = open[0];
         var brands = await TestHost.WaitForTop<BrandsPage>();
         Assert.Equal("Body Wash", brands.Title);
+        Assert.Equal(System.Drawing.Color.FromArgb(255, 0xED, 0x15, 0x55), ((BrandsViewModel)brands.BindingContext).ProductColor);
         var list = brands.FindByName<ListView>("LvwContacts");
         IEnumerable<string> Titles() => ((IEnumerable<ObservableGroupCollection<string, Brand>>)list.ItemsSource ?? []).SelectMany(g => g).Select(b => b.title);
         await TestHost.WaitFor(() => Titles().Count() == 4, "the product's brands");
