@@ -170,9 +170,9 @@ namespace RentaVik.Views
 
                         if (!string.IsNullOrEmpty(key))
                         {
-                            // The key is the title's first character, or "#" when the upper-case
-                            // form of that character is not in BrandsService.AlpList.
-                            key = BrandsService.AlpList.Contains(key[0].ToString().ToUpper()) ? key[0].ToString() : "#";
+                            // The key is the title's upper-case first character, or "#" when that
+                            // character is not in BrandsService.AlpList.
+                            key = BrandsService.AlpList.Contains(key[0].ToString().ToUpper()) ? key[0].ToString().ToUpperInvariant() : "#";
 
                             // On the first pass the index is built with "#" highlighted and the
                             // current key is recorded. After that it is rebuilt only when the
@@ -264,7 +264,7 @@ namespace RentaVik.Views
 
                     if (!string.IsNullOrEmpty(key))
                     {
-                        key = BrandsService.AlpList.Contains(key[0].ToString().ToUpper()) ? key[0].ToString() : "#";
+                        key = BrandsService.AlpList.Contains(key[0].ToString().ToUpper()) ? key[0].ToString().ToUpperInvariant() : "#";
 
                         if (string.IsNullOrEmpty(PreviousHilightIndex))
                         {

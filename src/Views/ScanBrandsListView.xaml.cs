@@ -133,7 +133,7 @@ namespace RentaVik.Views
                                 {
                                     // FirstOrDefault returns null when no service brand has this
                                     // nid, and reading title then throws; the catch below logs it
-                                    // and the spinner stays on.
+                                    // and hides the spinner.
                                     br.title = vmBrands.FirstOrDefault(vmb => vmb.nid == br.nid).title;
                                     br.OnPropertyChanged();
                                 });
@@ -141,8 +141,6 @@ namespace RentaVik.Views
                         }
                     }
 
-                    // The spinner is hidden only on the success path, so an exception above leaves
-                    // it showing.
                     ai.IsRunning = false;
                     aiLayout.IsVisible = false;
                 }
@@ -150,6 +148,8 @@ namespace RentaVik.Views
             catch (Exception ex)
             {
                 Logging.LogException(ex, "ScanBrandsListView", "ShowExtraButtons");
+                ai.IsRunning = false;
+                aiLayout.IsVisible = false;
             }
         }
 
@@ -199,10 +199,10 @@ namespace RentaVik.Views
 
         private async Task ProcessAlphabetList(Brand item, int e)
         {
-            List<string> filAlphaList = new List<string>();
+            List<string> filAlphaList = ((IEnumerable<ObservableGroupCollection<string, Brand>>)LvwContacts.ItemsSource)?.Select(g => g.Key).ToList() ?? new List<string>();
             // An empty title makes Substring throw, and a null title throws as well.
             var firstchar = item.title.Substring(0, 1).ToUpper(); // Get first letter of each item
-            // filAlphaList is always empty at this point, so the key is always "#".
+            // The index holds the list's group keys; a first letter with no group gives "#".
             var key = filAlphaList.Any(a => a == firstchar) ? firstchar : "#";
             if (!(key.Equals("#") && filAlphaList.Any())) // prevent updating multiple times with # if already set
             {

@@ -101,6 +101,8 @@ public class BrandsTests
         await TestHost.WaitFor(() => Highlighted() == "#", "# highlighted");
         list.SendCellAppearing(Cell(list.ItemTemplate, Groups(page)[6][0]));
         await TestHost.WaitFor(() => Highlighted() == "M", "M highlighted");
+        list.SendCellAppearing(Cell(list.ItemTemplate, Groups(page)[3][0]));
+        await TestHost.WaitFor(() => Highlighted() == "C", "C highlighted for cocokind");
     }
 
     [Fact]

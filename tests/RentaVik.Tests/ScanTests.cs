@@ -8,6 +8,7 @@ using SkiaSharp;
 using ZXing;
 using ZXing.Common;
 using ZXing.Net.Maui.Controls;
+using Color = Microsoft.Maui.Graphics.Color;
 
 namespace RentaVik.Tests;
 
@@ -83,6 +84,9 @@ public class ScanTests
         row.BindingContext = group[1];
         Assert.Equal("Everyday Shea", row.Text);
         var index = matches.FindByName<ListView>("AlpListView");
+        Assert.Equal(new[] { "E" }, ((IEnumerable<Item>)index.ItemsSource).Select(i => i.Text));
+        list.SendCellAppearing(row);
+        await TestHost.WaitFor(() => ((IEnumerable<Item>)index.ItemsSource).Any(i => i.TextColor.Equals(Color.FromArgb("#15AFFB"))), "the letter highlighted");
         Assert.Equal(new[] { "E" }, ((IEnumerable<Item>)index.ItemsSource).Select(i => i.Text));
 
         var key = TestHost.All<Frame>(matches).First(f => f.GestureRecognizers.Count > 0);
