@@ -84,10 +84,11 @@ public class ScanTests
         row.BindingContext = group[1];
         Assert.Equal("Everyday Shea", row.Text);
         var index = matches.FindByName<ListView>("AlpListView");
-        Assert.Equal(new[] { "E" }, ((IEnumerable<Item>)index.ItemsSource).Select(i => i.Text));
+        IEnumerable<Item> Letters() => (IEnumerable<Item>)index.ItemsSource;
+        Assert.Equal(new[] { "E" }, Letters().Select(i => i.Text));
         list.SendCellAppearing(row);
-        await TestHost.WaitFor(() => ((IEnumerable<Item>)index.ItemsSource).Any(i => i.TextColor.Equals(Color.FromArgb("#15AFFB"))), "the letter highlighted");
-        Assert.Equal(new[] { "E" }, ((IEnumerable<Item>)index.ItemsSource).Select(i => i.Text));
+        await TestHost.WaitFor(() => Letters().Any(i => i.TextColor.Equals(Color.FromArgb("#15AFFB"))), "the letter highlighted");
+        Assert.Equal(new[] { "E" }, Letters().Select(i => i.Text));
 
         var key = TestHost.All<Frame>(matches).First(f => f.GestureRecognizers.Count > 0);
         TestHost.Tap(key);
